@@ -361,7 +361,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (gameMode == GameMode.Boss && _bossMatchTime > 0.0f)
+        if (gameMode == GameMode.DoubleTrouble && _bossMatchTime > 0.0f)
         {
             _bossMatchTime -= Time.deltaTime;
             if (_bossMatchTime <= 0.0f)
@@ -703,7 +703,7 @@ public class GameManager : MonoBehaviour
 
     public void throwItem(Desirable.Type item, bool thrownByPlayer)
     {
-        if (gameMode == GameMode.Retro)
+        if (gameMode == GameMode.Endless)
         {
             soundManager.PlaySound(soundManager.retroWooshSound);
         }
@@ -752,7 +752,7 @@ public class GameManager : MonoBehaviour
                 soundManager.PlaySound(soundManager.throwCorrectSound);
 
                 _scoreItemsRight++;
-                if (gameMode == GameMode.Retro)
+                if (gameMode == GameMode.Endless)
                 {
                     float timeSinceLastScore = Time.time - _scoreLastThrowTime;
                     if (timeSinceLastScore <= EndlessScoreComboTime)
@@ -800,7 +800,7 @@ public class GameManager : MonoBehaviour
             endLevel();
         }
 
-        if (gameMode == GameMode.Retro)
+        if (gameMode == GameMode.Endless)
         {
             _endlessCustomersToNext--;
             if (_endlessCustomersToNext <= 0)
@@ -1146,7 +1146,7 @@ public class GameManager : MonoBehaviour
 
     bool showPowerupTut(Item.Type type)
     {
-        if (gameMode == GameMode.Retro)
+        if (gameMode == GameMode.Endless)
         {
             return false;
         }
@@ -1175,7 +1175,7 @@ public class GameManager : MonoBehaviour
 
     bool showPickupTut(Pickup.Type type)
     {
-        if (gameMode == GameMode.Retro)
+        if (gameMode == GameMode.Endless)
         {
             return false;
         }
@@ -1204,7 +1204,7 @@ public class GameManager : MonoBehaviour
 
     bool commonShowIngameTut(TutorialManager.WhichTutorial tut)
     {
-        if (gameMode == GameMode.Retro)
+        if (gameMode == GameMode.Endless)
         {
             return false;
         }
@@ -1432,7 +1432,7 @@ public class GameManager : MonoBehaviour
 
     public void spawnScore(Vector3 sourcePos, int quantity)
     {
-        if (gameMode != GameMode.Retro)
+        if (gameMode != GameMode.Endless)
         {
             return;
         }
@@ -1653,7 +1653,7 @@ public class GameManager : MonoBehaviour
         {
             tutorialManager.startTut(TutorialManager.WhichTutorial.RushHour);
         }
-        else if (gameMode == GameMode.Boss && gameState.shouldShowTut(TutorialManager.WhichTutorial.DoubleTrouble))
+        else if (gameMode == GameMode.DoubleTrouble && gameState.shouldShowTut(TutorialManager.WhichTutorial.DoubleTrouble))
         {
             tutorialManager.startTut(TutorialManager.WhichTutorial.DoubleTrouble);
         }
@@ -1695,11 +1695,11 @@ public class GameManager : MonoBehaviour
 
     private void playLevelMusic()
     {
-        if (gameMode == GameMode.Boss)
+        if (gameMode == GameMode.DoubleTrouble)
         {
             soundManager.PlayMusic(soundManager.bossMusic);
         }
-        else if (gameMode == GameMode.Retro)
+        else if (gameMode == GameMode.Endless)
         {
             soundManager.PlayMusic(soundManager.retroGameMusic);
         }
@@ -1876,7 +1876,7 @@ public class GameManager : MonoBehaviour
                 _tutorialSpawnedCustomer = false;
                 break;
 
-            case GameMode.Regular:
+            case GameMode.Standard:
                 _scoreItemsRight = 0;
                 _scoreItemsThrown = 0;
                 break;
@@ -1894,14 +1894,14 @@ public class GameManager : MonoBehaviour
             case GameMode.MemoryMatch:
                 break;
 
-            case GameMode.Boss:
+            case GameMode.DoubleTrouble:
                 _bossCustomersServed = 0;
                 _bossCurrentLine = 0;
                 _bossThrowRate = Mathf.Lerp(3.8f, 1.5f, (float)level/100.0f);
                 _bossThrowTimer = _bossThrowRate;
                 break;
 
-            case GameMode.Retro:
+            case GameMode.Endless:
                 _endlessLevel = EndlessLevelStart;
                 _endlessCustomersToNext = EndlessCustomersToNext;
                 _scoreLastThrowTime = 0;
@@ -1917,11 +1917,11 @@ public class GameManager : MonoBehaviour
 
         if (clerkName == "Superhero")
         {
-            _itemPickupSpawnChance = (gameMode == GameMode.Retro ? ItemPickupSpawnChanceRetro : ItemPickupSpawnChance) * 1.05f;
+            _itemPickupSpawnChance = (gameMode == GameMode.Endless ? ItemPickupSpawnChanceRetro : ItemPickupSpawnChance) * 1.05f;
         }
         else
         {
-            _itemPickupSpawnChance = gameMode == GameMode.Retro ? ItemPickupSpawnChanceRetro : ItemPickupSpawnChance;
+            _itemPickupSpawnChance = gameMode == GameMode.Endless ? ItemPickupSpawnChanceRetro : ItemPickupSpawnChance;
         }
 
         float coinPickupBaseChance;
@@ -1942,7 +1942,7 @@ public class GameManager : MonoBehaviour
             coinPickupBaseChance = CoinPickupSpawnChance21_ / _customersThisLevel;
         }
 
-        if (gameMode == GameMode.Boss)
+        if (gameMode == GameMode.DoubleTrouble)
         {
             coinPickupBaseChance *= DoubleTroubleCoinSpawnScale;
         }
@@ -1993,7 +1993,7 @@ public class GameManager : MonoBehaviour
                 gameCounters.enableServedCounters(false);
                 break;
 
-            case GameMode.Regular:
+            case GameMode.Standard:
                 gameCounters.enableServedCounters(true);
                 break;
 
@@ -2071,13 +2071,13 @@ public class GameManager : MonoBehaviour
                 }
                 break;
 
-            case GameMode.Boss:
+            case GameMode.DoubleTrouble:
                 gameCounters.enableServedCounters(true);
                 setupBoss();
                 gameCounters.forceUpdateTimeCounter(_bossMatchTime);
                 break;
 
-            case GameMode.Retro:
+            case GameMode.Endless:
                 gameCounters.enableServedCounters(true);
                 break;
         }
@@ -2113,7 +2113,7 @@ public class GameManager : MonoBehaviour
         stopPowerups();
         soundManager.StopMusic();
 
-        if (gameMode == GameMode.Retro)
+        if (gameMode == GameMode.Endless)
         {
             soundManager.PlaySound(soundManager.retroGameOverMusic);
         }
@@ -2145,7 +2145,7 @@ public class GameManager : MonoBehaviour
             gameOverStoreTease.SetActive(!gameOverPBBButton.activeSelf);
             gameOverScreen.SetActive(true);
 
-            if (gameMode == GameMode.Retro)
+            if (gameMode == GameMode.Endless)
             {
                 levelEndTallies.showUp(this, level, _scoreRetro, new int[] {0, 0, 0});
             }
@@ -2211,7 +2211,7 @@ public class GameManager : MonoBehaviour
             case GameMode.Tutorial:
                 break;
 
-            case GameMode.Regular:
+            case GameMode.Standard:
                 break;
 
             case GameMode.CookieBash:
@@ -2224,11 +2224,11 @@ public class GameManager : MonoBehaviour
             case GameMode.MemoryMatch:
                 break;
 
-            case GameMode.Boss:
+            case GameMode.DoubleTrouble:
                 bossDisplay.gameObject.SetActive(false);
                 break;
 
-            case GameMode.Retro:
+            case GameMode.Endless:
                 break;
         }
     }
@@ -2244,12 +2244,12 @@ public class GameManager : MonoBehaviour
 
     private bool infiniteLives()
     {
-        return gameMode == GameMode.Boss;
+        return gameMode == GameMode.DoubleTrouble;
     }
 
     private bool infiniteCustomers()
     {
-        return gameMode == GameMode.CookieBash || gameMode == GameMode.Boss || gameMode == GameMode.Retro;
+        return gameMode == GameMode.CookieBash || gameMode == GameMode.DoubleTrouble || gameMode == GameMode.Endless;
     }
 
     private void setupBoss()
@@ -2267,7 +2267,7 @@ public class GameManager : MonoBehaviour
             case GameMode.Tutorial:
                 break;
 
-            case GameMode.Regular:
+            case GameMode.Standard:
             case GameMode.RushHour:
                 float rightPercentage = (float) _scoreItemsRight/(float)_scoreItemsThrown;
                 scoreScale = 0.6f * rightPercentage * rightPercentage * rightPercentage + 0.2f * (2 - _numAngry);
@@ -2292,12 +2292,12 @@ public class GameManager : MonoBehaviour
                 }
                 break;
 
-            case GameMode.Boss:
+            case GameMode.DoubleTrouble:
                 float bosspercent = Mathf.Clamp((float)_customersServed / (float)_bossCustomersServed, 1.0f, 2.25f);
                 scoreScale = (bosspercent - 1.0f)/1.25f;
                 break;
 
-            case GameMode.Retro:
+            case GameMode.Endless:
                 break;
         }
         int finalScore = (int)(MinScore + (int)(scoreScale * (MaxScore - MinScore)));

@@ -53,8 +53,8 @@ public class ItemButton : MonoBehaviour {
     /// as set.
     /// </summary>
     void updateLockAndPrice() {
-        if (_itemIdx == (int)Item.Type.Unknown ||
-            _itemIdx == (int)Item.Type.DocMartin) {
+        if (_itemIdx == (int)Item.Type.PBBlaster ||
+            _itemIdx == (int)Item.Type.NukeAds) {
             // With no copies owned the item is locked and shows its dollar price.
             if (PersistentObjects.gameState.numItems(_itemIdx) == 0) {
                 lockIcon.SetActive(true);

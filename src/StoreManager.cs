@@ -68,7 +68,7 @@ public class StoreManager : MonoBehaviour
     {
         // Real-money items open the confirm popup only while none is held, so a purchase still
         // being processed can't be started twice.
-        if (Item.Descs[idx].type == Item.Type.IAP || Item.Descs[idx].type == Item.Type.NukeAds)
+        if (Item.Descs[idx].type == Item.Type.PBBlaster || Item.Descs[idx].type == Item.Type.NukeAds)
         {
             // For IAPs, check whether the last purchase has been processed
             if (_state.numItems(idx) == 0)

@@ -319,7 +319,7 @@ public class TutorialManager : MonoBehaviour {
 			screenTapper.SetActive( false );
 			colorWheel.gameObject.SetActive( true );
 			itemWheel.gameObject.SetActive( true );
-			itemWheel.updatePBB( canUse: false );
+			itemWheel.updatePBB( false );
 			itemWheelTut.SetActive( true );
 			itemWheelButton.SetActive( false );
 			largeClerk.SetActive( false );
@@ -361,7 +361,7 @@ public class TutorialManager : MonoBehaviour {
 			gameManager.pause( false );
 			itemWheel.paused = true;
 			colorWheel.paused = true;
-			gameManager.throwItem( Desirable.Type.Game, isTutorial: true );
+			gameManager.throwItem( Desirable.Type.Game, true );
 			itemWheelButton.SetActive( false );
 			speechBubble.SetActive( false );
 			// The next step is expected from outside, once the item reaches the customer.
