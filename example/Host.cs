@@ -117,6 +117,12 @@ public class Host
 	void Tap(string name)
 	{
 		GameObject go = FindActive(name, typeof(tk2dButton));
+		// A tap on an object without a button of its own lands on the active button inside it.
+		if (go == null && (go = FindActive(name, null)) != null)
+		{
+			tk2dButton[] inside = go.GetComponentsInChildren<tk2dButton>();
+			go = inside.Length > 0 ? inside[0].gameObject : null;
+		}
 		if (go == null) { Say("no active button \"" + name + "\""); return; }
 		Swiper.SetCanFireButton(); // a finger coming down on a button re-arms buttons unless a swipe is under way
 		if (!tk2dButton.CanFire) { Say("buttons can't fire now (a swipe is under way)"); return; }

@@ -154,9 +154,12 @@ public static class MenuScenes
 		// Prefabs: parked under an inactive holder, so they don't run, while copies made at the root are active.
 		Transform prefabs = Off(Build.Obj("Prefabs")).transform;
 		LevelSelectButton lb = Build.Comp<LevelSelectButton>("Level Button", prefabs);
-		Clicks(lb);
 		lb.locked = SpriteObj("Locked", lb.transform, "Level-Locked");
 		lb.unlocked = SpriteObj("Unlocked", lb.transform, "Level-Unlocked");
+		// Only an unlocked level can be pressed.
+		tk2dButton press = Build.Add<tk2dButton>(lb.unlocked);
+		press.targetObject = lb.gameObject;
+		press.messageName = "OnClicked";
 		lb.digit0 = Build.Sprite("Digit 0", lb.unlocked.transform);
 		lb.digit1 = Build.Sprite("Digit 1", lb.unlocked.transform);
 		lb.number100 = SpriteObj("100", lb.unlocked.transform, "Level-100");
