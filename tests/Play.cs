@@ -105,8 +105,7 @@ public sealed class Play : IDisposable
     {
         Unibiller.testPaid = false;
         FacebookManager.failing = false;
-        // The stand-in's purchase records belong to this player only.
-        ((System.Collections.IDictionary)typeof(Unibiller).GetField("_counts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        Unibiller.testForget();
         Engine.Reset();
         File.Delete(Prefs);
     }

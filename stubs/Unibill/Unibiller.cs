@@ -20,6 +20,9 @@ public static class Unibiller {
 
     private static Dictionary<string, int> _counts = new Dictionary<string, int>();
 
+    // The store's records of a test's purchases, forgotten by the test when it ends.
+    public static void testForget() { _counts.Clear(); }
+
     public static void Initialise() { raise(onBillerReady, UnibillState.SUCCESS); }
 
     public static void initiatePurchase(string id) {
