@@ -1,5 +1,4 @@
 // Stand-in for the MiniJSON parser: Json.Deserialize on System.Text.Json (objects, lists, long/double, strings, bools, null).
-using System;
 using System.Collections.Generic;
 using System.Text.Json;
 

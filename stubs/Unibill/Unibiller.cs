@@ -1,9 +1,8 @@
 // Stand-in for the Unibill billing plug-in: answers unpaid (purchases fail, restoring finds nothing) unless a test sets testPaid.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
-public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
+public enum UnibillState { SUCCESS, CRITICAL_ERROR }
 
 public class PurchasableItem {
     public string Id { get; private set; }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Component and Behaviour (the parts attached to a GameObject).
-using System;
 
 namespace UnityEngine
 {
@@ -15,11 +14,6 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>() ?? _go.AddComponent<Renderer>(); } }
 
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _go.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName) { _go.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _go.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -29,9 +23,6 @@ namespace UnityEngine
         public bool enabled
         {
             get { return _enabled; }
-            set { if (_enabled != value) { _enabled = value; Engine.SyncComp(this); } }
         }
-
-        public bool isActiveAndEnabled { get { return _enabled && _go != null && _go.activeInHierarchy; } }
     }
 }

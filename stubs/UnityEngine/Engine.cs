@@ -279,7 +279,6 @@ namespace UnityEngine
         public static bool isDebugBuild = true;
         static string S(object m) { return m == null ? "Null" : m.ToString(); }
         public static void Log(object message) { Engine.Write(S(message)); }
-        public static void LogWarning(object message) { Engine.Write("Warning: " + S(message)); }
         public static void LogError(object message) { Engine.Write("Error: " + S(message)); }
         public static void LogException(Exception e) { Engine.Write("Error: " + e); }
     }
@@ -291,13 +290,13 @@ namespace UnityEngine
         public static float dpi = 160;
     }
 
-    // Kept as JSON ({"key": ["int"|"float"|"string", "value"]}) in the file at path; null path = memory only.
+    // Kept as JSON ({"key": ["int"|"string", "value"]}) in the file at path; null path = memory only.
     public static class PlayerPrefs
     {
         static string _path;
         static Dictionary<string, string[]> _d;
 
-        public static string path { get { return _path; } set { _path = value; _d = null; } }
+        public static string path { set { _path = value; _d = null; } }
 
         static Dictionary<string, string[]> D
         {
@@ -319,21 +318,10 @@ namespace UnityEngine
 
         static void Set(string key, string type, string value) { D[key] = new[] { type, value }; }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v = Get(key, "int"); return v == null ? defaultValue : int.Parse(v); }
         public static void SetInt(string key, int value) { Set(key, "int", value.ToString()); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Get(key, "float");
-            return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
-        }
-        public static void SetFloat(string key, float value) { Set(key, "float", value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Get(key, "string") ?? defaultValue; }
         public static void SetString(string key, string value) { Set(key, "string", value); }
         public static bool HasKey(string key) { return D.ContainsKey(key); }
-        public static void DeleteKey(string key) { D.Remove(key); }
         public static void DeleteAll() { D.Clear(); }
 
         public static void Save()

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool _activeSelf = true, _kept, _dying;
         readonly Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -105,13 +103,6 @@ namespace UnityEngine
                 Engine.Invoke(c, m, value);
             }
             if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject g in Engine._objects)
-                if (!g._destroyed && g.name == name && g.activeInHierarchy) return g;
-            return null;
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, LocationService, LocationInfo, LocationServiceStatus, TouchScreenKeyboard, Handheld (all answered by the host).
-using System;
+// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, LocationService, LocationInfo, LocationServiceStatus, TouchScreenKeyboard (all answered by the host).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -42,8 +41,6 @@ namespace UnityEngine
         public LocationServiceStatus status { get; private set; }
         public LocationInfo lastData { get; private set; }
 
-        public void Start() { Start(10f, 10f); }
-
         public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
         {
             status = hostResult;
@@ -53,7 +50,7 @@ namespace UnityEngine
         public void Stop() { status = LocationServiceStatus.Stopped; }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { NumberPad }
 
     // Open makes the current keyboard; the host types into it (text, done) or cancels it.
     public class TouchScreenKeyboard
@@ -62,17 +59,12 @@ namespace UnityEngine
         public string text;
         public bool done, wasCanceled, active;
 
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true)
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection)
         {
             current = new TouchScreenKeyboard();
             current.text = text ?? "";
             current.active = true;
             return current;
         }
-    }
-
-    public static class Handheld
-    {
-        public static void Vibrate() { Debug.Log("Vibrate"); }
     }
 }

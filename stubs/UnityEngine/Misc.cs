@@ -60,11 +60,10 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        bool _playing, _paused;
-        public bool isPlaying { get { return _playing && !_paused; } }
+        bool _paused;
         public bool isPaused { get { return _paused; } }
-        public void Play() { _playing = true; _paused = false; }
-        public void Stop() { _playing = false; _paused = false; }
+        public void Play() { _paused = false; }
+        public void Stop() { _paused = false; }
         public void Pause() { _paused = true; }
         public void Clear() { }
     }
@@ -72,31 +71,21 @@ namespace UnityEngine
     public class Texture : Object
     {
         public int width { get; protected set; }
-        public int height { get; protected set; }
     }
 
     public class Texture2D : Texture
     {
-        Color[] _pixels;
+        public Texture2D(int width, int height) { this.width = width; }
 
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public void SetPixel(int x, int y, Color color) { }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (_pixels == null) _pixels = new Color[width * height];
-            _pixels[y * width + x] = color;
-        }
-
-        public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-        // Reads a PNG's size from its header; anything else gives the engine's 8x8 "bad image".
+        // Reads a PNG's width from its header; anything else gives the engine's 8x8 "bad image".
         public bool LoadImage(byte[] data)
         {
-            _pixels = null;
             bool png = data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
             width = png ? BigEndian(data, 16) : 8;
-            height = png ? BigEndian(data, 20) : 8;
             return png;
         }
 
@@ -146,7 +135,6 @@ namespace UnityEngine
 
         internal void Wait() { _task.Wait(); }
 
-        public bool isDone { get { return _task.IsCompleted; } }
         public string error { get { Wait(); return _error; } }
         public byte[] bytes { get { Wait(); return _bytes; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
@@ -166,7 +154,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         readonly float _length;
-        public AudioClip() : this("", 1f) { }
         public AudioClip(string name, float length) { this.name = name; _length = length; }
         public float length { get { return _length; } }
     }
@@ -193,7 +180,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): MonoBehaviour (life cycle, coroutines), Coroutine, WaitForSeconds.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -26,8 +25,6 @@ namespace UnityEngine
             else if (!want && _live) { _live = false; Engine.Call(this, "OnDisable"); }
             if (!act) Engine.Stop(this, null);
         }
-
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -61,15 +58,13 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Engine.Stop(this, methodName); }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal string name;

@@ -33,17 +33,6 @@ namespace UnityEngine
             if (g != null) g.transform.root.gameObject._kept = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (GameObject g in Engine._objects)
-                if (!g._destroyed && g.activeInHierarchy)
-                    foreach (Component c in g._comps)
-                        if (!c._destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
         // Deep copy of the object's tree; references into the tree point at the copy.
         static Object Clone(Object original)
         {

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Transform (position, scale, rotation, parent and children).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -59,9 +58,6 @@ namespace UnityEngine
             rotation = wr;
             if (was != _go.activeInHierarchy) Engine.Sync(_go);
         }
-
-        public int childCount { get { return _children.Count; } }
-        public Transform GetChild(int index) { return _children[index]; }
 
         // Direct children by name (inactive ones too); "a/b" goes down a path.
         public Transform Find(string n)

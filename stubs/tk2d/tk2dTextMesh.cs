@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class tk2dTextMesh : MonoBehaviour {
     public string text = "";
-    public Color color = new Color(1, 1, 1, 1);
 
     // Rebuilds the text mesh in the real renderer; nothing is drawn here.
     public void Commit() { }
