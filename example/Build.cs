@@ -20,16 +20,26 @@ public static class Build
 		return Obj(name, parent, x, y).AddComponent<T>();
 	}
 
-	public static tk2dTextMesh Text(string name, Transform parent, string text = "")
+	/// <summary>An orthographic camera looking at (x, 0).</summary>
+	public static Camera Cam(string name = "Camera", float x = 0)
 	{
-		tk2dTextMesh t = Comp<tk2dTextMesh>(name, parent);
+		Camera cam = Comp<Camera>(name);
+		cam.transform.position = new Vector3(x, 0, -10);
+		return cam;
+	}
+
+	public static GameObject Off(GameObject go) { go.SetActive(false); return go; }
+
+	public static tk2dTextMesh Text(string name, Transform parent, string text = "", float x = 0, float y = 0)
+	{
+		tk2dTextMesh t = Comp<tk2dTextMesh>(name, parent, x, y);
 		t.text = text;
 		return t;
 	}
 
-	public static tk2dSprite Sprite(string name, Transform parent, string sprite = "")
+	public static tk2dSprite Sprite(string name, Transform parent, string sprite = "", float x = 0, float y = 0)
 	{
-		tk2dSprite s = Comp<tk2dSprite>(name, parent);
+		tk2dSprite s = Comp<tk2dSprite>(name, parent, x, y);
 		s.spriteName = sprite;
 		return s;
 	}

@@ -15,15 +15,6 @@ public static class MenuScenes
 	}
 
 	/// <summary>A scene's 2D camera, centred on the origin.</summary>
-	public static Camera Cam()
-	{
-		GameObject go = Build.Obj("Camera");
-		go.transform.position = new Vector3(0, 0, -10);
-		return Build.Add<Camera>(go);
-	}
-
-	static GameObject Off(GameObject go) { go.SetActive(false); return go; }
-
 	static tk2dButton Btn(string name, Transform parent, MonoBehaviour target, string message)
 	{
 		return Build.Button(name, parent, target.gameObject, message);
@@ -39,14 +30,12 @@ public static class MenuScenes
 
 	static GameObject SpriteObj(string name, Transform parent, string sprite, float x = 0, float y = 0)
 	{
-		tk2dSprite s = Build.Sprite(name, parent, sprite);
-		s.transform.localPosition = new Vector3(x, y, 0);
-		return s.gameObject;
+		return Build.Sprite(name, parent, sprite, x, y).gameObject;
 	}
 
 	static void Splash()
 	{
-		Cam();
+		Build.Cam();
 		Build.Sprite("Splash", null, "Splash-Logo");
 		GameObject po = Build.Obj("PersistentObjects");
 		Build.Fill(Build.Add<SoundManager>(po));
@@ -57,13 +46,13 @@ public static class MenuScenes
 
 	static void MainScreen()
 	{
-		Camera cam = Cam();
+		Camera cam = Build.Cam();
 		Build.Sprite("Background", null, "MainScreen-BG");
 		MainScreenManager m = Build.Comp<MainScreenManager>("MainScreenManager");
 		m.cam2D = cam.gameObject;
 		m.frenzyLogo = SpriteObj("Logo", null, "Logo", 0, 6);
 		m.frenzyLogoTarget = Build.Obj("Logo Target", null, 0, 1).transform;
-		m.dustSprite = Off(SpriteObj("Dust", null, "Logo-Dust", 0, 0.2f)).GetComponent<tk2dSprite>();
+		m.dustSprite = Build.Off(SpriteObj("Dust", null, "Logo-Dust", 0, 0.2f)).GetComponent<tk2dSprite>();
 		m.startButton = Btn("Enter", null, m, "EnterButton").transform;
 		m.startButton.localPosition = new Vector3(8, -2, 0);
 		m.startButtonTarget = Build.Obj("Enter Target", null, 0, -2).transform;
@@ -83,9 +72,7 @@ public static class MenuScenes
 
 	static tk2dTextMesh Txt(string name, Transform parent, float y = 0, string text = "")
 	{
-		tk2dTextMesh t = Build.Text(name, parent, text);
-		t.transform.localPosition = new Vector3(0, y, 0);
-		return t;
+		return Build.Text(name, parent, text, 0, y);
 	}
 
 	static T Popup<T>(string name, LobbyManager lm, string text) where T : BasePopup
@@ -99,7 +86,7 @@ public static class MenuScenes
 	static void Lobby()
 	{
 		GameState state = PersistentObjects.gameState;
-		Camera cam = Cam();
+		Camera cam = Build.Cam();
 		Build.Sprite("Background", null, "Lobby-BG");
 		LobbyManager lm = Build.Comp<LobbyManager>("LobbyManager");
 		lm.strokes = new tk2dSprite[3];
@@ -127,14 +114,14 @@ public static class MenuScenes
 		bar.facebookEnabled = Btn("Facebook", bar.buttons.transform, lm, "SocialButton").gameObject;
 		bar.facebookDisabled = SpriteObj("Facebook Done", bar.buttons.transform, "Button-Facebook-Off");
 		CounterManager counters = bar.counterMgr = Build.Comp<CounterManager>("Counters", bar.transform);
-		bar.counters = Off(counters.gameObject);
+		bar.counters = Build.Off(counters.gameObject);
 		counters.coinCounter = Txt("Coins", counters.transform);
 		counters.itemCounters = new tk2dTextMesh[Item.Descs.Length];
 		for (int i = 0; i < Item.Descs.Length; i++)
 			if (Item.Descs[i].type != Item.Type.NukeAds) counters.itemCounters[i] = Txt(Item.Descs[i].type + " Count", counters.transform);
 
 		// Level select: pages of level buttons made by LevelManager from the prefab.
-		GameObject sel = lm.levelSelectUI = Off(Build.Obj("Level Select"));
+		GameObject sel = lm.levelSelectUI = Build.Off(Build.Obj("Level Select"));
 		LevelManager levels = lm.levelManager = Build.Comp<LevelManager>("LevelManager");
 		levels.cam2D = cam;
 		levels.bgCustomers = SpriteObj("Customers BG", sel.transform, "LevelSelect-Customers");
@@ -152,7 +139,7 @@ public static class MenuScenes
 		Btn("Unlock All", lm.debugButtons.transform, lm, "UnlockAllLevels");
 
 		// Prefabs: parked under an inactive holder, so they don't run, while copies made at the root are active.
-		Transform prefabs = Off(Build.Obj("Prefabs")).transform;
+		Transform prefabs = Build.Off(Build.Obj("Prefabs")).transform;
 		LevelSelectButton lb = Build.Comp<LevelSelectButton>("Level Button", prefabs);
 		lb.locked = SpriteObj("Locked", lb.transform, "Level-Locked");
 		lb.unlocked = SpriteObj("Unlocked", lb.transform, "Level-Unlocked");
@@ -174,17 +161,17 @@ public static class MenuScenes
 
 		// Modal backdrop and the first visit's tutorial pages.
 		Modalizer modal = lm.modalizer = Build.Add<Modalizer>(SpriteObj("Modalizer", null, "Modal-BG"));
-		Off(modal.gameObject);
-		lm.tut1 = Off(SpriteObj("Tutorial 1", null, "Lobby-Tut-1"));
+		Build.Off(modal.gameObject);
+		lm.tut1 = Build.Off(SpriteObj("Tutorial 1", null, "Lobby-Tut-1"));
 		Txt("Text", lm.tut1.transform, 0, "Welcome to the store! Serve the customers what they want.");
 		Btn("Next", lm.tut1.transform, lm, "GoBack");
-		lm.tut2 = Off(SpriteObj("Tutorial 2", null, "Lobby-Tut-2"));
+		lm.tut2 = Build.Off(SpriteObj("Tutorial 2", null, "Lobby-Tut-2"));
 		Txt("Text", lm.tut2.transform, 0, "Buy powerups and clerks in the store. Here are 50 coins to start!");
 		Btn("Next", lm.tut2.transform, lm, "GoBack");
 
 		// Popups.
 		ConfirmPopup confirm = lm.confirmPopup = Popup<ConfirmPopup>("Confirm Popup", lm, null);
-		Off(confirm.gameObject);
+		Build.Off(confirm.gameObject);
 		lm.iapFailedPopup = Popup<BasePopup>("IAP Failed Popup", lm, "Sorry, the purchase failed.");
 		lm.fbErrorPopup = Popup<BasePopup>("Facebook Error Popup", lm, "Sorry, we couldn't reach Facebook.");
 		BasePopup noCoins = Popup<BasePopup>("No Coins Popup", lm, "You don't have enough coins!");
@@ -193,7 +180,7 @@ public static class MenuScenes
 		foreach (BasePopup p in new BasePopup[] { lm.iapFailedPopup, lm.fbErrorPopup, noCoins, tooMany, badZip })
 		{
 			Btn("OK", p.transform, lm, "GoBack");
-			Off(p.gameObject);
+			Build.Off(p.gameObject);
 		}
 
 		// Store window: four tabs, each with a page of buttons on a swiper.
@@ -201,7 +188,7 @@ public static class MenuScenes
 		store.lobbyManager = lm;
 		store.uiBar = bar;
 		storeButton.targetObject = store.gameObject;
-		Transform storeContent = (store.content = Off(Build.Obj("Content", store.transform))).transform;
+		Transform storeContent = (store.content = Build.Off(Build.Obj("Content", store.transform))).transform;
 		StoreManager sm = Build.Add<StoreManager>(storeContent.gameObject);
 		sm.confirmPopup = confirm;
 		sm.noCoinsPopup = noCoins;
@@ -220,7 +207,7 @@ public static class MenuScenes
 			tab.button = Build.Add<tk2dSprite>(tab.gameObject);
 			tab.button.spriteName = tab.disabledSprite;
 			Clicks(tab, "OnClick");
-			tab.content = Off(Build.Obj(tabNames[i] + " Page", storeContent));
+			tab.content = Build.Off(Build.Obj(tabNames[i] + " Page", storeContent));
 			swipers[i] = Pages(tabNames[i] + " Swiper", tab.content.transform, counts[i]);
 		}
 		sm.tab = tabs[0];
@@ -307,7 +294,7 @@ public static class MenuScenes
 		SettingsWindow settings = Build.Comp<SettingsWindow>("Settings Window");
 		settings.lobbyManager = lm;
 		settingsButton.targetObject = settings.gameObject;
-		Transform settingsContent = (settings.content = Off(Build.Obj("Content", settings.transform))).transform;
+		Transform settingsContent = (settings.content = Build.Off(Build.Obj("Content", settings.transform))).transform;
 		settings.cam2D = cam;
 		Txt("Title", settingsContent, 2, "Settings");
 		settings.adBannerTL = Build.Obj("Banner TL", settingsContent, -3.2f, -2.4f).transform;
@@ -331,13 +318,13 @@ public static class MenuScenes
 		map.locationSwiper.isVertical = true;
 		map.locationSwiper.Positions = new float[] { 0 };
 		map.locationCounterText = Txt("Location Counter", map.transform, -2.8f);
-		map.errorContent = Off(Build.Obj("Error", map.transform));
+		map.errorContent = Build.Off(Build.Obj("Error", map.transform));
 		map.errorText = Txt("Error Text", map.errorContent.transform);
-		map.loadingContent = Off(Build.Obj("Loading", map.transform));
+		map.loadingContent = Build.Off(Build.Obj("Loading", map.transform));
 		Build.Add<LoadingTextSpinner>(Txt("Loading Text", map.loadingContent.transform).gameObject);
 		map.locationButtonPrefab = locPrefab;
 		Btn("Close", map.transform, lm, "GoBack");
-		Off(map.gameObject);
+		Build.Off(map.gameObject);
 	}
 
 	/// <summary>Stands in for the StoreLocations asset: read from src/StoreLocations.json.</summary>
