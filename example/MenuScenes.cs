@@ -14,7 +14,6 @@ public static class MenuScenes
 		Engine.RegisterScene("Lobby", Lobby);
 	}
 
-	/// <summary>A scene's 2D camera, centred on the origin.</summary>
 	static tk2dButton Btn(string name, Transform parent, MonoBehaviour target, string message)
 	{
 		return Build.Button(name, parent, target.gameObject, message);

@@ -1554,6 +1554,7 @@ public class GameManager : MonoBehaviour
         _pbbIAPGameOver = true;
         _pbbIAPLevelEnd = false;
         pbbIAPDialog.SetActive(true);
+        _iapFailed = false;
     }
 
     private void LevelEndBuyPBB()
@@ -1562,6 +1563,7 @@ public class GameManager : MonoBehaviour
         _pbbIAPGameOver = false;
         _pbbIAPLevelEnd = true;
         pbbIAPDialog.SetActive(true);
+        _iapFailed = false;
     }
 
     private void ClosePBBFailure()

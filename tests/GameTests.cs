@@ -331,6 +331,7 @@ public class GameTests
             p.Do("tap LevelEndPBB", "tap PBB Offer/Buy");
             Assert.True(State.havePBBlaster());
             Assert.False(On("LevelEndPBB"));
+            Assert.False(On("PBB Failed"));
             p.Do("tap Next", "wait 5.5", "tap PBB");
             Assert.Empty(Customers());
             Assert.Equal("30", Text("PBB Cooldown"));
@@ -381,13 +382,13 @@ public class GameTests
             p.Do("tap Share");
             Assert.True(On("Share Error"));
             Assert.False(On("Share"));
-            int coins = Coins;
             FacebookManager.failing = false;
             p.Do("tap Replay", "wait 4.5");
             p.Serve(() => On("Tally"));
             p.Do("wait 8");
+            int coins = Coins;
             Assert.Contains("score of 10000 on level 1", p.Do("tap Share"));
-            Assert.True(Coins >= coins + 5);
+            Assert.Equal(coins + 5, Coins);
         }
     }
 

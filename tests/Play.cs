@@ -37,7 +37,7 @@ public sealed class Play : IDisposable
     static string Clean(string s)
     {
         foreach (string l in s.Split('\n'))
-            Assert.False(l.StartsWith("exception:") || l.StartsWith("error:") || l.StartsWith("no ") || l.StartsWith("commands:") || l.StartsWith("buttons can't"), l + "\n" + s);
+            Assert.False(l.StartsWith("exception:") || l.StartsWith("error:") || l.StartsWith("Error:") || l.StartsWith("no ") || l.StartsWith("commands:") || l.StartsWith("buttons can't"), l + "\n" + s);
         return s;
     }
 

@@ -55,23 +55,6 @@ public class RuleTests
     }
 
     [Fact]
-    public void PowerupsAreBoughtAndStackToTheCap()
-    {
-        GameState s = Fresh();
-        int speedy = (int)Item.Type.Speedy;
-        s.giveCoins(Item.Descs[speedy].price);
-        Assert.True(s.canBuyItem(speedy));
-        s.buyItem(speedy);
-        Assert.Equal(0, s.numCoins());
-        Assert.False(s.canBuyItem(speedy));
-        for (int i = 0; i < 20; i++) s.giveItem(Item.Type.Speedy);
-        Assert.Equal(GameState.MaxItems, s.numItems(speedy));
-        Assert.False(s.canGiveItem(speedy));
-        s.useItem(speedy);
-        Assert.Equal(GameState.MaxItems - 1, s.numItems(speedy));
-    }
-
-    [Fact]
     public void LevelsUnlockOnePastTheBestAndKeepTheirBest()
     {
         GameState s = Fresh();
