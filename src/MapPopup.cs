@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -32,6 +33,7 @@ public class MapPopup : BasePopup
     private LocationButton[] _locButtons;
     private bool _running = false;
     private Texture2D dummyMapTexture;
+    private Texture2D _mapTexture;
 
     const string DisallowedLocationError = "You've disallowed this app from getting your location!";
     const string LocationTimeoutError = "Took too long to acquire a location. Try getting somewhere with a clear view of the sky!";
@@ -98,8 +100,8 @@ public class MapPopup : BasePopup
         // Wait for location services to start up, for up to 20 seconds.
         int maxWait = 20;
         WaitForSeconds delay = new WaitForSeconds(1f);
-        // Polls once a second, at most 20 times. maxWait reaches 0 only if the service is still
-        // initializing after the last wait.
+        // Polls once a second, at most 20 times. A service still initializing after the last wait
+        // has timed out.
         while (Input.location.status == LocationServiceStatus.Initializing && maxWait > 0)
         {
             yield return delay;
@@ -114,8 +116,9 @@ public class MapPopup : BasePopup
             maxWait--;
         }
 
-        if (maxWait < 1) 
+        if (Input.location.status == LocationServiceStatus.Initializing) 
         {
+            Input.location.Stop();
             error(LocationTimeoutError);
             yield break;
         }
@@ -319,7 +322,7 @@ public class MapPopup : BasePopup
             else if (idx < 36)
                 label = "|label:" + "0123456789"[idx - 26];
             
-            url += "&markers=color:green" + label + "|" + loc.lat + "," + loc.lon;
+            url += "&markers=color:green" + label + "|" + loc.lat.ToString(CultureInfo.InvariantCulture) + "," + loc.lon.ToString(CultureInfo.InvariantCulture);
             idx++;
         }
 
@@ -339,8 +342,10 @@ public class MapPopup : BasePopup
             yield break;
         }
 
-        // The loading bar is cleared only on success. error() clears it on failure.
-        mapMaterial.mainTexture = www.texture;
+        // The loading bar is cleared only on success. error() clears it on failure. The previous
+        // search's map is freed once the new one is in.
+        Destroy(_mapTexture);
+        mapMaterial.mainTexture = _mapTexture = www.texture;
         loadingContent.SetActive(false);
     }
 
@@ -413,7 +418,7 @@ public class MapPopup : BasePopup
         foreach (StoreLocation location in locationData.locations) {
             // We now calculate the left-hand-side of the equation for each store
             float lhs = (float) (Mathf.Deg2Rad * location.lat);
-            double distanceInMiles = (3958.5654527664187 * Mathf.Acos(Mathf.Sin(lhs) * rhspart1 + Mathf.Cos(lhs) * rhspart2 * Mathf.Cos((float) (Mathf.Deg2Rad * (location.lon - ziplon)))));
+            double distanceInMiles = (3958.5654527664187 * Mathf.Acos(Mathf.Min(1f, Mathf.Sin(lhs) * rhspart1 + Mathf.Cos(lhs) * rhspart2 * Mathf.Cos((float) (Mathf.Deg2Rad * (location.lon - ziplon))))));
             
             // Add to our list
             if (distanceInMiles <= radiusInMiles) {

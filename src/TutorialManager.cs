@@ -415,8 +415,8 @@ public class TutorialManager : MonoBehaviour {
 			break;
 			
 		case GameTutState.Ending:
-			// Ends with the collider disabled rather than a full disable, since the sprite was
-			// already dropped at the intro.
+			// Deactivating the modalizer hides the dimming sprite that WaitForItem brought back as
+			// well; the level that starts next sets the modalizer up again.
 			modalizer.disableColliderOnly();
 			screenTapper.SetActive( false );
 			colorWheelTut.SetActive( false );
