@@ -4,11 +4,11 @@ using Xunit;
 using static Play;
 using Tut = TutorialManager.WhichTutorial;
 
-/// <summary>Jobs 18-31: the game scenes.</summary>
+/// <summary>The game scenes.</summary>
 public class GameTests
 {
     [Fact]
-    public void J18_FirstPlayIsTheGuidedTutorialThenLevelOne()
+    public void FirstPlayIsTheGuidedTutorialThenLevelOne()
     {
         using (Play p = new Play())
         {
@@ -35,7 +35,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J19_ServingEveryoneEndsWithTheTallyAndUnlocksTheNextLevel()
+    public void ServingEveryoneEndsWithTheTallyAndUnlocksTheNextLevel()
     {
         using (Play p = new Play())
         {
@@ -93,7 +93,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J20_ThreeLostLivesEndInGameOverWithReplayAndLobby()
+    public void ThreeLostLivesEndInGameOverWithReplayAndLobby()
     {
         using (Play p = new Play())
         {
@@ -118,7 +118,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J21_CookieBashEndsWhenTheDroppedBoxesReachTheTarget()
+    public void CookieBashEndsWhenTheDroppedBoxesReachTheTarget()
     {
         using (Play p = new Play())
         {
@@ -133,7 +133,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J22_RushHourCustomersAreFasterWantOneItemAndAreNotKnockedBack()
+    public void RushHourCustomersAreFasterWantOneItemAndAreNotKnockedBack()
     {
         using (Play p = new Play())
         {
@@ -151,7 +151,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J23_MemoryMatchHidesTheWantsAfterTheCountdownAndWrongThrowsCostLives()
+    public void MemoryMatchHidesTheWantsAfterTheCountdownAndWrongThrowsCostLives()
     {
         using (Play p = new Play())
         {
@@ -180,7 +180,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J24_DoubleTroubleRivalServesForSixtySecondsAndWinsIfAhead()
+    public void DoubleTroubleRivalServesForSixtySecondsAndWinsIfAhead()
     {
         using (Play p = new Play())
         {
@@ -199,7 +199,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J25_RetroRoomScoresCombosUntilGameOverAndKeepsTheBest()
+    public void RetroRoomScoresCombosUntilGameOverAndKeepsTheBest()
     {
         using (Play p = new Play())
         {
@@ -225,7 +225,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J26_ModeIntroductionsComeBeforeTheirFirstLevels()
+    public void ModeIntroductionsComeBeforeTheirFirstLevels()
     {
         using (Play p = new Play())
         {
@@ -249,7 +249,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J27_PickupsSpinVanishAndCoinsPayAfterTheirTutorial()
+    public void PickupsSpinVanishAndCoinsPayAfterTheirTutorial()
     {
         using (Play p = new Play())
         {
@@ -272,7 +272,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J28_PowerupsShowTheirTutorialSellForDoubleAndWork()
+    public void PowerupsShowTheirTutorialSellForDoubleAndWork()
     {
         using (Play p = new Play())
         {
@@ -310,7 +310,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J29_PBBlasterFreeTryThenOfferFromPlayAndTallyThenCooldown()
+    public void PBBlasterFreeTryThenOfferFromPlayAndTallyThenCooldown()
     {
         using (Play p = new Play())
         {
@@ -341,7 +341,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J30_PauseAfterTheAdResumesRestartsAndQuitsWithConfirmation()
+    public void PauseAfterTheAdResumesRestartsAndQuitsWithConfirmation()
     {
         using (Play p = new Play())
         {
@@ -371,7 +371,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J31_SharingTheTallyPaysFiveCoinsOrShowsTheError()
+    public void SharingTheTallyPaysFiveCoinsOrShowsTheError()
     {
         using (Play p = new Play())
         {

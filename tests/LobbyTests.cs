@@ -3,11 +3,11 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 1-14 and 17: the start, the main screen and the lobby.</summary>
+/// <summary>The start, the main screen and the lobby.</summary>
 public class LobbyTests
 {
     [Fact]
-    public void J01_LaunchKeepsTheSharedObjectsIntoTheMainScreen()
+    public void LaunchKeepsTheSharedObjectsIntoTheMainScreen()
     {
         using (Play p = new Play())
         {
@@ -24,7 +24,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J02_MainScreenDropsTheLogoThenSlidesInEnter()
+    public void MainScreenDropsTheLogoThenSlidesInEnter()
     {
         using (Play p = new Play())
         {
@@ -47,7 +47,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J03_PurchasesAreRestoredOnceOnTheFirstStart()
+    public void PurchasesAreRestoredOnceOnTheFirstStart()
     {
         using (Play p = new Play())
         {
@@ -68,7 +68,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J04_FirstLobbyVisitShowsTwoPagesThenFiftyCoinsOnce()
+    public void FirstLobbyVisitShowsTwoPagesThenFiftyCoinsOnce()
     {
         using (Play p = new Play())
         {
@@ -91,7 +91,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J05_LevelSelectShowsLocksStarsDigitsAndPages()
+    public void LevelSelectShowsLocksStarsDigitsAndPages()
     {
         using (Play p = new Play())
         {
@@ -124,7 +124,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J06_RetroRoomIsOfferedUntilBoughtThenPlayed()
+    public void RetroRoomIsOfferedUntilBoughtThenPlayed()
     {
         using (Play p = new Play())
         {
@@ -145,7 +145,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J07_FacebookLoginPaysFiveCoinsOnceOrShowsTheError()
+    public void FacebookLoginPaysFiveCoinsOnceOrShowsTheError()
     {
         using (Play p = new Play())
         {
@@ -169,7 +169,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J08_StoreWindowHasFourTabsAndTheCountersWhileOpen()
+    public void StoreWindowHasFourTabsAndTheCountersWhileOpen()
     {
         using (Play p = new Play())
         {
@@ -195,7 +195,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J09_ItemsAreBoughtWithCoinsUpToTheCap()
+    public void ItemsAreBoughtWithCoinsUpToTheCap()
     {
         using (Play p = new Play())
         {
@@ -219,7 +219,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J10_RealMoneyItemsFailUnpaidAndShowOwnedOnceBought()
+    public void RealMoneyItemsFailUnpaidAndShowOwnedOnceBought()
     {
         using (Play p = new Play())
         {
@@ -243,7 +243,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J11_ClerksAreBoughtThenSwitchedWithTheIndicator()
+    public void ClerksAreBoughtThenSwitchedWithTheIndicator()
     {
         using (Play p = new Play())
         {
@@ -265,7 +265,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J12_AtmPacksFailUnpaidOrOverflowAndLikesPayOnce()
+    public void AtmPacksFailUnpaidOrOverflowAndLikesPayOnce()
     {
         using (Play p = new Play())
         {
@@ -289,7 +289,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J13_CouponsUnlockWithCoinsThenRedeem()
+    public void CouponsUnlockWithCoinsThenRedeem()
     {
         using (Play p = new Play())
         {
@@ -310,7 +310,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J14_SettingsShowTheBannerAndItsBackdropUnlessAdsRemoved()
+    public void SettingsShowTheBannerAndItsBackdropUnlessAdsRemoved()
     {
         using (Play p = new Play())
         {
@@ -329,7 +329,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void J17_BackClosesTutorialLevelSelectPopupWindowThenLeaves()
+    public void BackClosesTutorialLevelSelectPopupWindowThenLeaves()
     {
         using (Play p = new Play())
         {

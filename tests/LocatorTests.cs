@@ -77,7 +77,7 @@ public sealed class Maps : IDisposable, IWebProxy
     }
 }
 
-/// <summary>Jobs 15 and 16, and the locator's error paths.</summary>
+/// <summary>The store locator: near me, by ZIP, and its error paths.</summary>
 public class LocatorTests : IClassFixture<Maps>
 {
     const string ZipError = "There was a problem converting your ZIP code into a location! Are you sure it's valid?";
@@ -94,7 +94,7 @@ public class LocatorTests : IClassFixture<Maps>
     static string Counter(int from, int to, int of) { return "Locations " + from + "-" + to + " of " + of + "\n(Swipe to scroll down)"; }
 
     [Fact]
-    public void J15_NearMeListsStoresWithin25MilesNearestFirstInPagesWithTheMap()
+    public void NearMeListsStoresWithin25MilesNearestFirstInPagesWithTheMap()
     {
         using (Play p = new Play())
         {
@@ -140,7 +140,7 @@ public class LocatorTests : IClassFixture<Maps>
     }
 
     [Fact]
-    public void J16_ZipIsCheckedThenGeocodedThroughTheMapsService()
+    public void ZipIsCheckedThenGeocodedThroughTheMapsService()
     {
         using (Play p = new Play())
         {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, through the game's own classes.</summary>
+/// <summary>The rules the game rests on, through its own classes.</summary>
 public class RuleTests
 {
     static GameState Fresh()
