@@ -809,7 +809,7 @@ public class GameManager : MonoBehaviour
                 _endlessCustomersToNext = EndlessCustomersToNext;
 
                 // skill check here
-                if (_endlessLevel <= 100)
+                if (_endlessLevel <= GameState.NumLevels)
                 {
                     updateLevelVariables(_endlessLevel);
                     itemWheel.updateUsable();
@@ -1852,7 +1852,7 @@ public class GameManager : MonoBehaviour
         {
             if (gameMode == GameMode.MemoryMatch)
             {
-                _customersThisLevel = Mathf.Max((int)(_customersThisLevel * ZombieClerkCustomerScale), 3);
+                _customersThisLevel = Mathf.Max((int)(_customersThisLevel * ZombieClerkCustomerScale), GameMode.MinMMCustomers);
             }
             else
             {
@@ -2023,7 +2023,7 @@ public class GameManager : MonoBehaviour
                     totalPositions += line.Length;
                 }
 
-                if (totalPositions < 18)
+                if (totalPositions < GameMode.MaxMMCustomers)
                 {
                     throw new UnityException("OOOOOOOOPS add more positions");
                 }
@@ -2160,7 +2160,7 @@ public class GameManager : MonoBehaviour
             }
             levelEndPBBButton.SetActive(!gameState.canUseItem(0));
 
-            if (level >= 1 && level < 100)
+            if (level >= 1 && level < GameState.NumLevels)
             {
                 levelEndNextLevelButton.SetActive(true);
             }

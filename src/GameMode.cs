@@ -58,7 +58,7 @@ public static class GameMode {
     /// </summary>
     public static int get(int level) {
         if (level == Tutorial) return Endless;
-        else if (level >= 0 && level <= 100) return Modes[level];
+        else if (level >= 0 && level <= GameState.NumLevels) return Modes[level];
         throw new UnityException("Consistency failure");
     }
 
@@ -66,7 +66,7 @@ public static class GameMode {
     /// Valid only for levels 1..100 whose mode is Memory Match; any other level throws.
     /// </summary>
     public static int mmCustomers(int level) {
-        if (level < 1 || level > 100 || Modes[level] != MemoryMatch) {
+        if (level < 1 || level > GameState.NumLevels || Modes[level] != MemoryMatch) {
             throw new UnityException("Consistency failure");
         }
         return _mmCustomers[level];

@@ -51,8 +51,8 @@ public class LevelManager : MonoBehaviour {
         }
         buttonTopLeft.z = buttonBottomRight.z = 0;
 
-        // There has to be one dot per page, and NumPages is 6.
-        if (pagerDots.Length != 6) {
+        // There has to be one dot per page.
+        if (pagerDots.Length != NumPages) {
             throw new UnityException("You have to do something about those dots man");
         }
         foreach (tk2dSprite dot in pagerDots) dot.ForceBuild();

@@ -59,7 +59,7 @@ public class LobbyManager : MonoBehaviour {
     }
 
     public void UnlockAllLevels() {
-        gameState.beatLevel(100);
+        gameState.beatLevel(GameState.NumLevels);
         levelManager.reinitButtons();
     }
 

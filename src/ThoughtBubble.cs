@@ -33,10 +33,10 @@ public class ThoughtBubble : MonoBehaviour
     private const float StrokePulseTime = .3f;
     private const int NumStrokePulses = 2;
     /// <summary>
-    /// Equals pi * NumStrokePulses / StrokePulseTime. Because |sin| repeats every pi, the stroke
-    /// pulses twice within 0.3 s.
+    /// Because |sin| repeats every pi, the stroke pulses NumStrokePulses times within
+    /// StrokePulseTime.
     /// </summary>
-    private const float StrokeMultiplierThing = 20.94395f;
+    private const float StrokeMultiplierThing = Mathf.PI * NumStrokePulses / StrokePulseTime;
     private const float StrokePulseMagnitude = .8f;
     #endregion
 
