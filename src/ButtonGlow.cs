@@ -19,10 +19,9 @@ public class ButtonGlow : MonoBehaviour {
         _sprite = GetComponent<tk2dSprite>();
         _sprite.color = OffColor;
         
-        float t = Time.time;
         // Delay of 0.4 to 0.8 seconds; the flicker then lasts TurnonLength, so fully on by 0.9 to
         // 1.3 seconds.
-        _turnonTime = t + UnityEngine.Random.Range(0.4f, 0.8f);
+        _turnonTime = Time.time + UnityEngine.Random.Range(0.4f, 0.8f);
         _onTime = _turnonTime + TurnonLength;
     }
 
@@ -31,7 +30,7 @@ public class ButtonGlow : MonoBehaviour {
         if (t >= _onTime) {
             // Once on, brightness jitters each frame between 240/255 and 255/255 (Range's int
             // upper bound is exclusive).
-            float c = (float)(UnityEngine.Random.Range(240, 256)) / 255.0f;
+            float c = UnityEngine.Random.Range(240, 256) / 255.0f;
             _sprite.color = new Color(c, c, c);
         } else if (t >= _turnonTime) {
             // During the 0.5 s turn-on window each frame has a 20% chance of showing the off

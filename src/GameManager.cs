@@ -858,14 +858,13 @@ public class GameManager : MonoBehaviour
 
         if (gameMode == GameMode.CookieBash)
         {
-            int toTake = CookieBashAngryTakeAmount;
-            if (_cookiesCollected < toTake)
+            if (_cookiesCollected < CookieBashAngryTakeAmount)
             {
                 _cookiesCollected = 0;
             }
             else
             {
-                _cookiesCollected = _cookiesCollected - toTake;
+                _cookiesCollected = _cookiesCollected - CookieBashAngryTakeAmount;
             }
             gameCounters.updateCookieCounter();
         }
@@ -1899,7 +1898,7 @@ public class GameManager : MonoBehaviour
             case GameMode.DoubleTrouble:
                 _bossCustomersServed = 0;
                 _bossCurrentLine = 0;
-                _bossThrowRate = Mathf.Lerp(3.8f, 1.5f, (float)level/100.0f);
+                _bossThrowRate = Mathf.Lerp(3.8f, 1.5f, level/100.0f);
                 _bossThrowTimer = _bossThrowRate;
                 break;
 
@@ -2302,7 +2301,7 @@ public class GameManager : MonoBehaviour
             case GameMode.Endless:
                 break;
         }
-        int finalScore = (int)(MinScore + (int)(scoreScale * (MaxScore - MinScore)));
+        int finalScore = MinScore + (int)(scoreScale * (MaxScore - MinScore));
         finalScore = finalScore / 10;
         finalScore = finalScore * 10;
         return finalScore;
