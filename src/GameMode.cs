@@ -3,7 +3,8 @@ using UnityEngine;
 // Game mode and level constants
 public static class GameMode {
     /// <summary>
-    /// Level -1 is the tutorial; get() maps it to the Endless mode rather than reading the table.
+    /// The tutorial's mode, which level 0 reads from the table. As a level, -1 is the retro room;
+    /// get() maps it to the Endless mode rather than reading the table.
     /// </summary>
     public const int Tutorial = -1;
     public const int Standard = 0;

@@ -4,13 +4,13 @@ using UnityEngine;
 // keyboard here when necessary.
 public class LocationManager : MonoBehaviour
 {
+    public MapPopup locatorMapPopup;
+    public BasePopup badZipPopup;
+  
     /// <summary>
     /// Filled in by SearchByZip and polled every frame by Update until the user cancels or finishes
     /// typing.
     /// </summary>
-    public MapPopup locatorMapPopup;
-    public BasePopup badZipPopup;
-  
     private TouchScreenKeyboard _keyboard;
 
     void Update()
